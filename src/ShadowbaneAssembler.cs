@@ -110,7 +110,6 @@ class ShadowbaneAssembler : MonoBehaviour
                 // The cast throws if the file's root is not a JSON object. Fields read with direct
                 // casts throw if they are absent.
                 JObject o = (JObject)JToken.ReadFrom(reader);
-                JArray render_loc = (JArray)o["render_loc"];
                 renderList.template_has_mesh = (bool)o["render_template"]["template_has_mesh"];
                 // Only the first mesh set is used. With no mesh, polymesh_id stays 0, and callers
                 // still look up MESH/0.json.
@@ -178,8 +177,7 @@ class ShadowbaneAssembler : MonoBehaviour
                 {
                     runeList.rune_body_parts.Add((int)r_bodypart["body_part_render"]);
                 }
-                JArray x = (JArray)o["rune_body_parts"];
-                Debug.Log("Body Parts Count: " + x.Count);
+                Debug.Log("Body Parts Count: " + runeList.rune_body_parts.Count);
                 runeList.rune_hair = new List<int>();
                 foreach (JToken runehair in (JArray)o["rune_hair"])
                 {
@@ -264,8 +262,7 @@ class ShadowbaneAssembler : MonoBehaviour
                     {
                         floats.Add((float)restult);
                     }
-                    Vector3 controlPoints = new Vector3(floats[0], floats[1], floats[2]);
-                    meshList.mesh_vertices.Add(controlPoints);
+                    meshList.mesh_vertices.Add(new Vector3(floats[0], floats[1], floats[2]));
                 }
                 //Set Normals
                 foreach (JToken normalss in mesh_n)
@@ -275,8 +272,7 @@ class ShadowbaneAssembler : MonoBehaviour
                     {
                         floats.Add((float)restult);
                     }
-                    Vector3 controlPoints = new Vector3(floats[0], floats[1], floats[2]);
-                    meshList.mesh_normals.Add(controlPoints);
+                    meshList.mesh_normals.Add(new Vector3(floats[0], floats[1], floats[2]));
                 }
             }
         }
@@ -313,11 +309,10 @@ class ShadowbaneAssembler : MonoBehaviour
                 // Each level_value is later used as a render id.
                 foreach (JToken level in o["structure_levels"])
                 {
-                    JObject x = (JObject)level;
-                    objectList.structure_levels.Add((int)x["level_value"]);
+                    objectList.structure_levels.Add((int)level["level_value"]);
                 }
                 // The template id is optional. When it is absent it stays 0.
-                if (((JToken)o["asset_structure_template_id"]) != null)
+                if (o["asset_structure_template_id"] != null)
                 {
                     objectList.asset_structure_template_id = (int)o["asset_structure_template_id"];
                 }
@@ -541,7 +536,6 @@ class ShadowbaneAssembler : MonoBehaviour
 
         // The id is read from the item file and passed on as a string, and it may be 0 when the
         // item file is missing.
-        int renderID = itemFile.obj_render_object;
         RenderFile rendFile = GetRenderJson(itemFile.obj_render_object.ToString());
         if (rendFile == null)
         {
