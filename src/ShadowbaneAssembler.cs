@@ -229,48 +229,48 @@ class ShadowbaneAssembler : MonoBehaviour
                 meshList.mesh_uv = new List<Vector2>();
 
                 //Set UVs
-                foreach (JToken uvs in mesh_u)
+                foreach (JToken uv in mesh_u)
                 {
                     // Each UV entry must have at least two elements. Extra elements are ignored.
-                    meshList.mesh_uv.Add(new Vector2((float)uvs[0], (float)uvs[1]));
+                    meshList.mesh_uv.Add(new Vector2((float)uv[0], (float)uv[1]));
                 }
                 //Set Indices
-                foreach (JToken indices in mesh_i)
+                foreach (JToken index in mesh_i)
                 {
-                    meshList.mesh_indices.Add((int)indices);
+                    meshList.mesh_indices.Add((int)index);
                 }
                 //Set Extra Indices
                 meshList.mesh_extra_indices = new List<List<int>>();
-                foreach (JToken eindices in mesh_e)
+                foreach (JToken extraEntry in mesh_e)
                 {
                     List<int> ind = new List<int>();
                     // Only element 2 of each extra-index entry is kept, and it must be an array.
-                    foreach (JToken eindicess in (JArray)eindices[2])
+                    foreach (JToken extraIndex in (JArray)extraEntry[2])
                     {
-                        ind.Add((int)eindicess);
+                        ind.Add((int)extraIndex);
                     }
                     meshList.mesh_extra_indices.Add(ind);
                 }
 
                 //Set Vertices
-                foreach (JToken verticess in mesh_v)
+                foreach (JToken vertex in mesh_v)
                 {
                     List<float> floats = new List<float>();
                     // All components are collected but only the first three are used. An entry
                     // with fewer than three throws an out-of-range exception.
-                    foreach (JToken restult in verticess.Children())
+                    foreach (JToken component in vertex.Children())
                     {
-                        floats.Add((float)restult);
+                        floats.Add((float)component);
                     }
                     meshList.mesh_vertices.Add(new Vector3(floats[0], floats[1], floats[2]));
                 }
                 //Set Normals
-                foreach (JToken normalss in mesh_n)
+                foreach (JToken normal in mesh_n)
                 {
                     List<float> floats = new List<float>();
-                    foreach (JToken restult in normalss.Children())
+                    foreach (JToken component in normal.Children())
                     {
-                        floats.Add((float)restult);
+                        floats.Add((float)component);
                     }
                     meshList.mesh_normals.Add(new Vector3(floats[0], floats[1], floats[2]));
                 }
