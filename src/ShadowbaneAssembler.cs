@@ -390,26 +390,26 @@ class ShadowbaneAssembler : MonoBehaviour
             return null;
         }
         //Return the object with mesh and UVs applied
-        GameObject Structure = new GameObject(statFile.obj_name);
+        GameObject staticObject = new GameObject(statFile.obj_name);
 
         // MESH ASSEMBLY
-        Structure.AddComponent<MeshFilter>();
-        Structure.AddComponent<MeshRenderer>();
+        staticObject.AddComponent<MeshFilter>();
+        staticObject.AddComponent<MeshRenderer>();
 
         //Return the main part of the structure
         MeshFile meshFile = GetMeshJson(rendFile.polymesh_id.ToString());
         Mesh mesh = new Mesh();
-        Structure.GetComponent<MeshFilter>().mesh = mesh;
+        staticObject.GetComponent<MeshFilter>().mesh = mesh;
         // The material is built before the mesh is filled, so a missing texture still gives an
         // object with a texture-less material.
-        Structure.GetComponent<MeshRenderer>().materials = new Material[] { GetMaterial(rendFile.texture_id, rendFile.texture_transparent) };
+        staticObject.GetComponent<MeshRenderer>().materials = new Material[] { GetMaterial(rendFile.texture_id, rendFile.texture_transparent) };
         // Vertices must be assigned before triangles. Unity rejects indices that point past the
         // current vertex count.
         mesh.vertices = meshFile.mesh_vertices.ToArray();
         mesh.triangles = meshFile.mesh_indices.ToArray();
         mesh.uv = meshFile.mesh_uv.ToArray();
         mesh.normals = meshFile.mesh_normals.ToArray();
-        Structure.transform.position = rendFile.render_loc;
+        staticObject.transform.position = rendFile.render_loc;
         // Only direct children are loaded. A child's own render_children list is never read.
         foreach (int child in rendFile.render_children)
         {
@@ -431,10 +431,10 @@ class ShadowbaneAssembler : MonoBehaviour
                 // The world position is the parent's location plus the child's. It is set before
                 // parenting so the offset holds. Example: (1,0,0) plus (0,2,0) gives (1,2,0).
                 child_s.transform.position = rendFile.render_loc + rend.render_loc;
-                child_s.transform.parent = Structure.transform;
+                child_s.transform.parent = staticObject.transform;
             }
         }
-        return Structure;
+        return staticObject;
     }
     /// <summary>
     /// Builds one child GameObject per structure level under a parent named after obj_name. Each
@@ -546,25 +546,25 @@ class ShadowbaneAssembler : MonoBehaviour
             return null;
         }
         //Return the object with mesh and UVs applied
-        GameObject Structure = new GameObject(itemFile.obj_name);
+        GameObject itemObject = new GameObject(itemFile.obj_name);
         // Only mesh assembly is guarded. Exceptions from reading the item or render JSON above
         // still reach the caller.
         try
         {
             // MESH ASSEMBLY
-            Structure.AddComponent<MeshFilter>();
-            Structure.AddComponent<MeshRenderer>();
+            itemObject.AddComponent<MeshFilter>();
+            itemObject.AddComponent<MeshRenderer>();
 
             //Return the main part of the structure
             MeshFile meshFile = GetMeshJson(rendFile.polymesh_id.ToString());
             Mesh mesh = new Mesh();
-            Structure.GetComponent<MeshFilter>().mesh = mesh;
-            Structure.GetComponent<MeshRenderer>().materials = new Material[] { GetMaterial(rendFile.texture_id, rendFile.texture_transparent) };
+            itemObject.GetComponent<MeshFilter>().mesh = mesh;
+            itemObject.GetComponent<MeshRenderer>().materials = new Material[] { GetMaterial(rendFile.texture_id, rendFile.texture_transparent) };
             mesh.vertices = meshFile.mesh_vertices.ToArray();
             mesh.triangles = meshFile.mesh_indices.ToArray();
             mesh.uv = meshFile.mesh_uv.ToArray();
             mesh.normals = meshFile.mesh_normals.ToArray();
-            Structure.transform.position = rendFile.render_loc;
+            itemObject.transform.position = rendFile.render_loc;
             foreach (int child in rendFile.render_children)
             {
                 RenderFile rend = GetRenderJson(child.ToString());
@@ -582,14 +582,14 @@ class ShadowbaneAssembler : MonoBehaviour
                     child_mesh.uv = mesh_f.mesh_uv.ToArray();
                     child_mesh.normals = mesh_f.mesh_normals.ToArray();
                     child_s.transform.position = rendFile.render_loc + rend.render_loc;
-                    child_s.transform.parent = Structure.transform;
+                    child_s.transform.parent = itemObject.transform;
                 }
             }
-            return Structure;
+            return itemObject;
         }
         catch (System.Exception)
         {
-            Destroy(Structure);
+            Destroy(itemObject);
             return null;
         }
     }
